@@ -221,9 +221,9 @@ namespace Visuaalviga {
 			if (LayerList.SelectedItems.Count == 0)
 				return;
 			ListViewItem LSelectedItem = LayerList.SelectedItems[0];
-			// Column 2 (OID) text is the key into Tool.ObjDict, so the OID shown must match the
-			// dictionary key exactly. A missing key fails the cast on null.
-			ObjInfo ObjInfoData = (ObjInfo) Tool.ObjDict[LSelectedItem.SubItems[2].Text];
+			// The item's Name is its key into Tool.ObjDict (layer name and OID). A missing key
+			// fails the cast on null.
+			ObjInfo ObjInfoData = (ObjInfo) Tool.ObjDict[LSelectedItem.Name];
 			Tool.FlashObject(ObjInfoData);
 		}
 
@@ -235,7 +235,7 @@ namespace Visuaalviga {
 			this.Hide();
 			if (LayerList.SelectedItems.Count == 0)	return;
 			ListViewItem LSelectedItem = LayerList.SelectedItems[0];
-			string key = LSelectedItem.SubItems[2].Text;
+			string key = LSelectedItem.Name;
 			ObjInfo ObjInfo = (ObjInfo) Tool.ObjDict[key];
 			Tool.DescribeError(ObjInfo);
 		}

@@ -197,8 +197,8 @@ namespace Visuaalviga
                     m_enabled = false;
 
                 // visuaalviga.ini is read from the folder that holds this assembly.
-                int pos = a.Location.LastIndexOf('\\');
-                string iniFilePath = a.Location.Remove(pos) + @"\visuaalviga.ini";
+                string dir = System.IO.Path.GetDirectoryName(a.Location);
+                string iniFilePath = System.IO.Path.Combine(dir, "visuaalviga.ini");
 
                 try
                 {
@@ -496,9 +496,9 @@ namespace Visuaalviga
                         ObjInfo Obj = new ObjInfo();
                         Obj.Missing = false;
                         Obj.FastSave = false;
-                        // Convert.ToInt64 throws on a DBNull ID, so the Obj.ID == null checks
-                        // below only make sense if the value is never null here.
-                        Obj.ID = Convert.ToInt64(Feat.get_Value(IDIndex));
+                        // A null ID is kept as null and shown as "NULL".
+                        object IDValue = Feat.get_Value(IDIndex);
+                        Obj.ID = Convert.IsDBNull(IDValue) ? (long?)null : Convert.ToInt64(IDValue);
                         Obj.OID = Feat.OID;
                         Obj.ClassName = FeatureLayer.Name;
                         Obj.Code = Convert.ToInt32(Feat.get_Value(CodeIndex));
@@ -517,15 +517,16 @@ namespace Visuaalviga
 
                         Obj.Location = ClickedPnt;
 
-                        // The key is the OID as a string. OIDs are unique only within one class,
-                        // so the same OID in two layers makes Add throw, and the whole click lands
-                        // in HandleException.
-                        ObjDict.Add(Obj.OID.ToString(), Obj);
+                        // OIDs are unique only within one class, so the key holds the layer name
+                        // too. The list item carries the same key as its Name.
+                        string Key = FeatureLayer.Name + ":" + Obj.OID;
+                        ObjDict.Add(Key, Obj);
 
                         // Show the query results into the list
                         ListViewItem LItem;
 
                         LItem = new ListViewItem(FeatureLayer.Name);
+                        LItem.Name = Key;
 
                         if (Obj.ID == null)
                             LItem.SubItems.Add("NULL");
@@ -669,6 +670,8 @@ namespace Visuaalviga
 
                     if (!TestLayersForErrClass(out NegationFC, Conf.NegationLayer, NegationDescriptionDialog, Conf.NegationFields))
                         ErrorMsg("Ei leia andmekihti negatsioonide märkimiseks ({0})!", Conf.NegationLayer);
+
+                    m_enabled = ErrFC != null || NegationFC != null;
                 }
             }
             catch (Exception Ex)
@@ -726,9 +729,10 @@ namespace Visuaalviga
                     return;
 
                 // Any added layer may be the error or negation layer, so both lookups run again.
-                // Each lookup resets m_enabled, so it ends up reflecting only the negation lookup.
+                // Each lookup resets m_enabled, so it is set from both results afterwards.
                 TestLayersForErrClass(out ErrFC, Conf.ErrorLayer, ErrorDescriptionDialog, Conf.ErrFields);
                 TestLayersForErrClass(out NegationFC, Conf.NegationLayer, NegationDescriptionDialog, Conf.NegationFields);
+                m_enabled = ErrFC != null || NegationFC != null;
             }
             catch (Exception Ex)
             {
@@ -749,16 +753,18 @@ namespace Visuaalviga
                 if (((ILayer)Item).Name.ToUpper() == Conf.ErrorLayer && Item is IFeatureLayer)
                 {
                     TestLayersForErrClass(out ErrFC, Conf.ErrorLayer, ErrorDescriptionDialog, Conf.ErrFields);
-                    if (!m_enabled)
+                    if (ErrFC == null)
                         ErrorMsg("Vigade märkimise kiht {0} eemaldati.", Conf.ErrorLayer);
                 }
 
                 if (((ILayer)Item).Name.ToUpper() == Conf.NegationLayer && Item is IFeatureLayer)
                 {
                     TestLayersForErrClass(out NegationFC, Conf.NegationLayer, NegationDescriptionDialog, Conf.NegationFields);
-                    if (!m_enabled)
+                    if (NegationFC == null)
                         ErrorMsg("Negatsioonide märkimise kiht {0} eemaldati.", Conf.NegationLayer);
                 }
+
+                m_enabled = ErrFC != null || NegationFC != null;
             }
             catch (Exception Ex)
             {
@@ -772,6 +778,7 @@ namespace Visuaalviga
             {
                 TestLayersForErrClass(out ErrFC, Conf.ErrorLayer, ErrorDescriptionDialog, Conf.ErrFields);
                 TestLayersForErrClass(out NegationFC, Conf.NegationLayer, NegationDescriptionDialog, Conf.NegationFields);
+                m_enabled = ErrFC != null || NegationFC != null;
             }
             catch (Exception Ex)
             {
@@ -826,9 +833,9 @@ namespace Visuaalviga
                             FC = FeatureLayer.FeatureClass;
 
                             // Fill the combo boxes with error domains from the target feature class
-                            FillDomainCombo(Dialog.ErrModeCombo, FC, "leid");
-                            FillDomainCombo(Dialog.ErrKindCombo, FC, "liik");
-                            FillDomainCombo(Dialog.ErrAfterCombo, FC, "tegevus");
+                            FillDomainCombo(Dialog.ErrModeCombo, FC, Fields, "leid");
+                            FillDomainCombo(Dialog.ErrKindCombo, FC, Fields, "liik");
+                            FillDomainCombo(Dialog.ErrAfterCombo, FC, Fields, "tegevus");
 
                             return true;
                         }
@@ -1514,16 +1521,16 @@ namespace Visuaalviga
         }
 
         /// <summary>
-        /// Field names always come from Conf.ErrFields, even when filling the negation dialog. The
-        /// negation class must therefore use the same names for these domain fields.
+        /// Field names come from the field map of the class being filled, so the error and the
+        /// negation class may name their domain fields differently.
         /// </summary>
-        public void FillDomainCombo(ComboBox Combo, IFeatureClass FeatureClass, string FieldKey)
+        public void FillDomainCombo(ComboBox Combo, IFeatureClass FeatureClass, Dictionary<string, FieldDef> Fields, string FieldKey)
         {
             try
             {
                 Combo.Items.Clear();
 
-                int Ix = FeatureClass.FindField(Conf.ErrFields[FieldKey].Name);
+                int Ix = FeatureClass.FindField(Fields[FieldKey].Name);
 
                 ICodedValueDomain D = (ICodedValueDomain)FeatureClass.Fields.get_Field(Ix).Domain;
 
@@ -1542,9 +1549,8 @@ namespace Visuaalviga
         }
 
         /// <summary>
-        /// The colour string holds three space-separated integers, such as "255 0 0". With any
-        /// other count the result is black. The default arguments are not used, and a non-numeric
-        /// part throws.
+        /// The colour string holds three space-separated integers, such as "255 0 0". Any other
+        /// string gives the default colour.
         /// </summary>
         private IRgbColor ParseColour(string ColourStr, int DefaultRed, int DefaultGreen, int DefaultBlue)
         {
@@ -1553,18 +1559,19 @@ namespace Visuaalviga
 
             Bits = ColourStr.Split(new char[] { ' ' }); // RGB. Separator is ' ' by default.
 
-            if (Bits.Length == 3)
+            int Red, Green, Blue;
+            if (Bits.Length == 3 && int.TryParse(Bits[0], out Red) && int.TryParse(Bits[1], out Green) && int.TryParse(Bits[2], out Blue))
             {
-                C.Red = int.Parse(Bits[0]);
-                C.Green = int.Parse(Bits[1]);
-                C.Blue = int.Parse(Bits[2]);
+                C.Red = Red;
+                C.Green = Green;
+                C.Blue = Blue;
             }
             else
             {
                 ErrorMsg("Värvistring '{0}' ei esita korralikku RGB värvi!", ColourStr);
-                C.Red = 0;
-                C.Green = 0;
-                C.Blue = 0;
+                C.Red = DefaultRed;
+                C.Green = DefaultGreen;
+                C.Blue = DefaultBlue;
             }
 
             return C;

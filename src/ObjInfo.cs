@@ -1,0 +1,23 @@
+using ESRI.ArcGIS.esriSystem;
+using ESRI.ArcGIS.Geometry;
+
+namespace Visuaalviga
+{
+    /// <summary>
+    /// The object that a click found (or a point with no object), as the dialogs show it and
+    /// SaveError stores it.
+    /// </summary>
+    public class ObjInfo
+    {
+        public bool Missing;
+        public bool FastSave;
+        public long? ID;
+        public long OID;
+        public string ClassName;
+        public int Code;
+        public UID GlobalID;
+        public int? ObjType;
+        public int? SubType;
+        public IPoint Location;
+    }
+}
