@@ -100,7 +100,6 @@ namespace Visuaalviga {
 			this.LayerList.TabIndex = 1;
 			this.LayerList.UseCompatibleStateImageBehavior = false;
 			this.LayerList.View = System.Windows.Forms.View.Details;
-			this.LayerList.MouseDoubleClick += new System.Windows.Forms.MouseEventHandler(this.LayerList_MouseDoubleClick);
 			this.LayerList.ItemActivate += new System.EventHandler(this.LayerList_ItemActivate);
 			this.LayerList.ColumnClick += new System.Windows.Forms.ColumnClickEventHandler(this.LayerList_ColumnClick);
 			this.LayerList.Click += new System.EventHandler(this.LayerList_Click);
@@ -166,14 +165,6 @@ namespace Visuaalviga {
 		}
 
 		/// <summary>
-		/// Double click and ItemActivate can both fire on one gesture, so Describe may run twice
-		/// for the same item.
-		/// </summary>
-		private void LayerList_MouseDoubleClick(object sender, System.Windows.Forms.MouseEventArgs e) {
-			Describe();
-		}
-
-		/// <summary>
 		/// The arrow suffix is stripped from the previous sort column before a new one is appended,
 		/// so each header carries at most one arrow.
 		/// </summary>
@@ -213,6 +204,7 @@ namespace Visuaalviga {
 			LayerList.Sort();
 		}
 
+		// A double click and Enter both activate the item, so this describes it once for either.
 		private void LayerList_ItemActivate(object sender, EventArgs e) {
 			Describe();
 		}
