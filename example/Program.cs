@@ -78,10 +78,9 @@ namespace VisuaalvigaExample
                 new object[] { 2001, 201, new PolylineClass(new PointClass(50, 200), new PointClass(550, 200)) },
                 new object[] { 2002, 202, new PolylineClass(new PointClass(100, 50), new PointClass(100, 150), new PointClass(250, 150)) }));
             Map.AddLayer(DataLayer("Postid", esriGeometryType.esriGeometryPoint,
-                new object[] { 1001, 301, new PointClass(120, 200) },
-                new object[] { 1002, 302, new PointClass(200, 300) },
-                new object[] { 1010, 302, new PointClass(203, 302) },
-                new object[] { 1009, 302, new PointClass(197, 298) },
+                new object[] { 1001, 301, new PointClass(200, 200) },
+                new object[] { 1010, 302, new PointClass(203, 202) },
+                new object[] { 999, 302, new PointClass(197, 198) },
                 new object[] { null, 303, new PointClass(450, 100) }));
             Map.AddLayer(MarkerLayer("Vead", ""));
             Map.AddLayer(MarkerLayer("Negatsioonid", "NEG_"));
