@@ -125,6 +125,20 @@ namespace Visuaalviga.Tests
         }
 
         [Fact]
+        public void RemovingTheErrorLayerTellsSoOnceAfterTheDocumentOpensAgain()
+        {
+            Run(() => WithIni(Ini => Ini.Replace("Verbose = 0", "Verbose = 1"), () =>
+            {
+                MapClass Map = Reset();
+                Doc.FireOpenDocument();
+                var Messages = Answer<Form>(F => F.Close());
+                Map.DeleteLayer(Layer("Vead"));
+                Assert.Equal(1, Messages());
+                Assert.True(Tool.Enabled);
+            }));
+        }
+
+        [Fact]
         public void AColourThatIsNotThreeNumbersGivesTheDefault()
         {
             MethodInfo ParseColour = typeof(VVTool).GetMethod("ParseColour", BindingFlags.NonPublic | BindingFlags.Instance);
