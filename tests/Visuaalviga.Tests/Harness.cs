@@ -5,6 +5,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using ESRI.ArcGIS.ArcMapUI;
@@ -111,6 +112,12 @@ namespace Visuaalviga.Tests
         {
             Tool.OnMouseDown(Button, Shift, (int)X, (int)(400 - Y));
             StopAnswers();
+        }
+
+        /// <summary>Raises a control's event through its protected On... method, as the user's gesture would.</summary>
+        public static void Raise(Control C, string Method, EventArgs E)
+        {
+            C.GetType().GetMethod(Method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(C, new object[] { E });
         }
 
         public static IFeatureLayer Layer(string Name)

@@ -18,11 +18,6 @@ namespace Visuaalviga.Tests
     {
         private static readonly string[] SavedFields = { "NIMI", "KLASS", "ETAK_ID", "OBJ_OID", "OBJ_GLOBALID", "KOOD", "TYYP", "ALAMLIIK", "KIRJELDUS" };
 
-        private static void Raise(Control C, string Method, EventArgs E)
-        {
-            C.GetType().GetMethod(Method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(C, new object[] { E });
-        }
-
         [Fact]
         public void RegistrationAddsAndRemovesTheToolKey()
         {

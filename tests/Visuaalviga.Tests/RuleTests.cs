@@ -163,10 +163,9 @@ namespace Visuaalviga.Tests
                 foreach (string ID in new[] { "10", "NULL", "9" })
                     Dialog.LayerList.Items.Add(new ListViewItem(new[] { "Postid", ID, "1" }));
                 Func<string[]> IDs = () => Dialog.LayerList.Items.Cast<ListViewItem>().Select(I => I.SubItems[1].Text).ToArray();
-                MethodInfo ColumnClick = typeof(ListView).GetMethod("OnColumnClick", BindingFlags.NonPublic | BindingFlags.Instance);
-                ColumnClick.Invoke(Dialog.LayerList, new object[] { new ColumnClickEventArgs(1) });
+                Raise(Dialog.LayerList, "OnColumnClick", new ColumnClickEventArgs(1));
                 Assert.Equal(new[] { "NULL", "9", "10" }, IDs());
-                ColumnClick.Invoke(Dialog.LayerList, new object[] { new ColumnClickEventArgs(1) });
+                Raise(Dialog.LayerList, "OnColumnClick", new ColumnClickEventArgs(1));
                 Assert.Equal(new[] { "10", "9", "NULL" }, IDs());
                 Assert.Equal("ID  ▼", Dialog.LayerList.Columns[1].Text);
                 Dialog.Dispose();
