@@ -230,6 +230,9 @@ namespace Visuaalviga {
 			string key = LSelectedItem.Name;
 			ObjInfo ObjInfo = (ObjInfo) Tool.ObjDict[key];
 			Tool.DescribeError(ObjInfo);
+			// The description dialog ran modally inside this hidden list's own modal loop, and
+			// Mono leaves the list disabled after it; a disabled form can't be shown modally again.
+			this.Enabled = true;
 		}
 	} //end public class LayerDialog
 } //end namespace Visuaalviga

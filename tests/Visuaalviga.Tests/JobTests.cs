@@ -157,6 +157,11 @@ namespace Visuaalviga.Tests
                 Assert.Equal("Teed 2001", Described);
                 Assert.Equal(1, Saves());
                 Assert.Equal("Teed", Value(Features("Vead").Single(), "KLASS"));
+
+                // The list opens again on the next click at the same spot
+                var Listed = Answer<LayerDialog>(L => L.CancelButton.PerformClick());
+                Click(1, 0, 200, 200);
+                Assert.Equal(1, Listed());
             });
         }
 
