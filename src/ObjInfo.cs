@@ -14,7 +14,8 @@ namespace Visuaalviga
         public long? ID;
         public long OID;
         public string ClassName;
-        public int Code;
+        // A point with no feature keeps code 0; a feature with a null code has none.
+        public int? Code = 0;
         public UID GlobalID;
         public int? ObjType;
         public int? SubType;

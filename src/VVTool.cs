@@ -263,6 +263,10 @@ namespace Visuaalviga
         /// </summary>
         public override void OnMouseDown(int Button, int Shift, int X, int Y)
         {
+            // A Ctrl+click deletes inside an edit operation, which the catch below aborts.
+            bool EditActive = false;
+            IEditor Editor = null;
+
             try
             {
                 // We accept only left and right button clicks
@@ -322,6 +326,22 @@ namespace Visuaalviga
 
                     // SpatialQuery returns null only after its own exception was already reported.
                     if (FCursor == null) return;
+
+                    // As in SaveError, a class that cannot bypass an edit session is changed only
+                    // inside an edit operation, so the deletion is one undo step.
+                    UID EditorUID = new UIDClass();
+                    EditorUID.Value = "esriEditor.Editor";
+                    Editor = (IEditor)AppRef.FindExtensionByCLSID(EditorUID);
+                    EditActive = !((IObjectClassInfo2)SrchFC).CanBypassEditSession();
+
+                    if (EditActive && Editor.EditState != esriEditState.esriStateEditing)
+                    {
+                        MessageBox.Show("Punktide kustutamiseks alusta redigeerimissessiooni!", "Visuaalviga", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                        return;
+                    }
+
+                    if (EditActive)
+                        Editor.StartOperation();
 
                     // Found one - delete it. Found many - ask the user
                     if (NumFeat == 1)
@@ -388,6 +408,8 @@ namespace Visuaalviga
                             }                            
                         }
                     }
+
+                    if (EditActive) Editor.StopOperation("Veapunktide kustutamine");
                     
                     // This clears the temporary red point and hides the dialogs after any delete
                     // branch. It also runs when nothing was found or the user cancelled.
@@ -496,21 +518,23 @@ namespace Visuaalviga
                         ObjInfo Obj = new ObjInfo();
                         Obj.Missing = false;
                         Obj.FastSave = false;
-                        // A null ID is kept as null and shown as "NULL".
+                        // A null ID is kept as null and shown as "NULL"; a null code, type or
+                        // subtype is kept as null and shown empty.
                         object IDValue = Feat.get_Value(IDIndex);
                         Obj.ID = Convert.IsDBNull(IDValue) ? (long?)null : Convert.ToInt64(IDValue);
                         Obj.OID = Feat.OID;
                         Obj.ClassName = FeatureLayer.Name;
-                        Obj.Code = Convert.ToInt32(Feat.get_Value(CodeIndex));
+                        object CodeValue = Feat.get_Value(CodeIndex);
+                        Obj.Code = Convert.IsDBNull(CodeValue) ? (int?)null : Convert.ToInt32(CodeValue);
                         Obj.GlobalID = new UIDClass();
                         Obj.GlobalID.Value = Feat.get_Value(GlobalIDIndex);
 
-                        if (TypeIndex != -1)
+                        if (TypeIndex != -1 && !Convert.IsDBNull(Feat.get_Value(TypeIndex)))
                             Obj.ObjType = Convert.ToInt32(Feat.get_Value(TypeIndex));
                         else
                             Obj.ObjType = null;
 
-                        if (SubTypeIndex != -1)
+                        if (SubTypeIndex != -1 && !Convert.IsDBNull(Feat.get_Value(SubTypeIndex)))
                             Obj.SubType = Convert.ToInt32(Feat.get_Value(SubTypeIndex));
                         else
                             Obj.SubType = null;
@@ -589,6 +613,9 @@ namespace Visuaalviga
             }
             catch (Exception Ex)
             {
+                if (EditActive)
+                    Editor.AbortOperation();
+
                 HandleException(Ex);
             }
         }
@@ -1117,6 +1144,7 @@ namespace Visuaalviga
                     {
                         ErrorMsg("Väärtus {0} pole atribuudi {1} lubatud väärtuste loendis.", DescDialog.ErrModeCombo.Text, Fields["leid"].Name);
                         if (EditActive) Editor.AbortOperation();
+                        else NewMarkerFea.Delete();
                         DeleteErrObject();
                         return;
                     }
@@ -1125,6 +1153,7 @@ namespace Visuaalviga
                     {
                         ErrorMsg("Väärtus {0} pole atribuudi {1} lubatud väärtuste loendis.", DescDialog.ErrKindCombo.Text, Fields["liik"].Name);
                         if (EditActive) Editor.AbortOperation();
+                        else NewMarkerFea.Delete();
                         DeleteErrObject();
                         return;
                     }
@@ -1133,6 +1162,7 @@ namespace Visuaalviga
                     {
                         ErrorMsg("Väärtus {0} pole atribuudi {1} lubatud väärtuste loendis.", DescDialog.ErrAfterCombo.Text, Fields["tegevus"].Name);
                         if (EditActive) Editor.AbortOperation();
+                        else NewMarkerFea.Delete();
                         DeleteErrObject();
                         return;
                     }
@@ -1205,8 +1235,8 @@ namespace Visuaalviga
 
         /// <summary>
         /// This flashes the feature by drawing its shape twice with a NotXOrPen ROP. The second
-        /// draw restores the pixels. Only the top-level layers of the focus map are searched by
-        /// exact name, and the cast assumes each of them is a feature layer.
+        /// draw restores the pixels. The feature layers of the focus map, in group layers too, are
+        /// searched by exact name, as the click found them.
         /// </summary>
         public void FlashObject(ObjInfo O)
         {
@@ -1217,9 +1247,12 @@ namespace Visuaalviga
                 if (O == null) return;
 
                 // Find the feature class by the layer name
-                for (int i = 0; i < MxDoc.FocusMap.LayerCount; i++) // active dataframe
+                UID UID = new UIDClass();
+                UID.Value = "{E156D7E5-22AF-11D3-9F99-00C04F6BC78E}";
+                IEnumLayer Layers = MxDoc.FocusMap.get_Layers(UID, true); // active dataframe
+                Layers.Reset();
+                for (IFeatureLayer Lyr = (IFeatureLayer)Layers.Next(); Lyr != null; Lyr = (IFeatureLayer)Layers.Next())
                 {
-                    IFeatureLayer Lyr = (IFeatureLayer)MxDoc.FocusMap.get_Layer(i);
                     if (Lyr.Name == O.ClassName)
                     {
                         FC = Lyr.FeatureClass;

@@ -205,6 +205,12 @@ namespace Visuaalviga.Tests
                 Reset();
                 foreach (double X in new[] { 500, 503, 505, 540 })
                     Click(1, 1, X, 300);
+                App.Editor.StopEditing();
+                var Warned = Answer<Form>(F => F.Close());
+                Click(1, 4, 540, 301);
+                Assert.Equal(1, Warned());
+                Assert.Equal(4, Xs().Length);
+                App.Editor.StartEditing();
                 Click(1, 4, 540, 301);
                 Assert.Equal(new double[] { 500, 503, 505 }, Xs());
 

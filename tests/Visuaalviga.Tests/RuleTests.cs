@@ -112,15 +112,15 @@ namespace Visuaalviga.Tests
         }
 
         [Fact]
-        public void ADataFeatureWithANullIDIsShownAndSavedAsNull()
+        public void ADataFeatureWithANullIDCodeOrTypeIsShownAndSavedAsNull()
         {
             Run(() =>
             {
-                Reset();
-                string ID = null;
-                Shown(450, 100, D => { ID = D.IDLabel.Text; D.AcceptButton.PerformClick(); });
-                Assert.Equal("NULL", ID);
-                Assert.Equal(DBNull.Value, Value(Features("Vead").Single(), "ETAK_ID"));
+                Reset(Map => { foreach (string N in new[] { "KOOD", "TYYP" }) Features("Postid").Last().set_Value(Layer("Postid").FeatureClass.FindField(N), null); });
+                string[] Labels = null;
+                Shown(450, 100, D => { Labels = new[] { D.IDLabel.Text, D.CodeLabel.Text, D.TypeLabel.Text }; D.AcceptButton.PerformClick(); });
+                Assert.Equal(new[] { "NULL", "", "" }, Labels);
+                Assert.Equal(new[] { DBNull.Value, DBNull.Value, DBNull.Value }, new[] { "ETAK_ID", "KOOD", "TYYP" }.Select(N => Value(Features("Vead").Single(), N)));
             });
         }
 
