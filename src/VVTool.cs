@@ -410,6 +410,8 @@ namespace Visuaalviga
                     }
 
                     if (EditActive) Editor.StopOperation("Veapunktide kustutamine");
+                    // The host's cursors are COM objects that hold data source resources until released.
+                    if (Marshal.IsComObject(FCursor)) Marshal.ReleaseComObject(FCursor);
                     
                     // This clears the temporary red point and hides the dialogs after any delete
                     // branch. It also runs when nothing was found or the user cancelled.
@@ -560,6 +562,7 @@ namespace Visuaalviga
                         LItem.SubItems.Add(Obj.OID.ToString());
                         LayerDialog.LayerList.Items.Add(LItem);
                     }
+                    if (Marshal.IsComObject(FCursor)) Marshal.ReleaseComObject(FCursor);
                 } // All Layers
 
                 // Show to the user where was the last click
