@@ -474,7 +474,7 @@ namespace Visuaalviga
                 IEnumLayer Layers = MxDoc.FocusMap.get_Layers(UID, true);
                 Layers.Reset();
 
-                Hashtable HL = new Hashtable();
+                Hashtable HitLayers = new Hashtable();
                 IFeatureLayer FeatureLayer = null;
 
                 // For all visible vector layers
@@ -508,10 +508,10 @@ namespace Visuaalviga
                     // Currently the filter is only spatial (all objects at the clicked location)
 
                     IFeatureCursor FCursor = SpatialQuery(FC, ClickedPnt, Conf.Tolerance, out NumFeat);
-                    // HL records only layers that produced at least one hit. Its Count is the
-                    // number of layers hit, not the number of features.
+                    // HitLayers records only layers that produced at least one hit. Its Count is
+                    // the number of layers hit, not the number of features.
                     if (NumFeat > 0) 
-                        HL.Add(FeatureLayer.Name, NumFeat);
+                        HitLayers.Add(FeatureLayer.Name, NumFeat);
 
                     // Process the query results
                     IFeature Feat = null;
@@ -568,7 +568,7 @@ namespace Visuaalviga
                 // Show to the user where was the last click
                 ActiveView.ScreenDisplay.Invalidate(null, true, (short)esriScreenCache.esriAllScreenCaches);
 
-                if (HL.Count > 0)
+                if (HitLayers.Count > 0)
                 {
                     ShowPnt = ClickedPnt;
                     ActiveView.ScreenDisplay.StartDrawing(ActiveView.ScreenDisplay.hDC, (short)esriScreenCache.esriNoScreenCache);
@@ -580,14 +580,14 @@ namespace Visuaalviga
                     DeleteErrObject();
 
                 // Flash all found objects if only one was found
-                if (HL.Count == 1)
+                if (HitLayers.Count == 1)
                 {
-                    // HL has exactly one entry here, so this loop runs once. A single hit in a
-                    // single layer goes straight to the description dialog. Several hits in one
-                    // layer go through the selection list.
-                    foreach (long VNN in HL.Values)
+                    // HitLayers has exactly one entry here, so this loop runs once. A single hit
+                    // in a single layer goes straight to the description dialog. Several hits in
+                    // one layer go through the selection list.
+                    foreach (long NumHits in HitLayers.Values)
                     {
-                        if (VNN == 1)
+                        if (NumHits == 1)
                         {
                             DescribeError((ObjInfo)(ObjDict[0]));
                         }
@@ -600,7 +600,7 @@ namespace Visuaalviga
                         }
                     }
                 }
-                else if (HL.Count > 1)
+                else if (HitLayers.Count > 1)
                 {
                     // Several layers were hit. The first found feature is preselected and flashed,
                     // and the user chooses from the list.
@@ -612,7 +612,6 @@ namespace Visuaalviga
 
                 // ShowPnt is kept after drawing so that OnAfterDraw can repaint the marker
                 // whenever the map refreshes.
-                HL = null;
             }
             catch (Exception Ex)
             {
