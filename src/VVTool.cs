@@ -750,11 +750,8 @@ namespace Visuaalviga
         {
             try
             {
-                // The assignment does not change Item. Only the type test has an effect, and
-                // non-layer items are ignored.
-                if (Item is ILayer)
-                    Item = (ILayer)Item; // Get the added layer in order to check its properties
-                else
+                // Only an added layer is checked; other items are ignored.
+                if (!(Item is ILayer))
                     return;
 
                 // Any added layer may be the error or negation layer, so both lookups run again.
@@ -773,9 +770,8 @@ namespace Visuaalviga
         {
             try
             {
-                if (Item is ILayer)
-                    Item = (ILayer)Item; // Get the deleted layer in order to check its properties
-                else
+                // Only a deleted layer is checked; other items are ignored.
+                if (!(Item is ILayer))
                     return;
 
                 // Test only feature layers - do not test again if the item is group layer
@@ -847,7 +843,7 @@ namespace Visuaalviga
                 // The UID limits the enumeration to geo-feature layers, recursing into group
                 // layers. The cast to IFeatureLayer relies on this.
                 UID.Value = "{40A9E885-5533-11D0-98BE-00805F7CED21}";
-                IEnumLayer ELayer = MxMap.get_Layers((UID)UID, true);
+                IEnumLayer ELayer = MxMap.get_Layers(UID, true);
                 ELayer.Reset();
 
                 for (ILayer Layer = ELayer.Next(); Layer != null; Layer = ELayer.Next())
@@ -1017,8 +1013,6 @@ namespace Visuaalviga
 
             try
             {
-                EditActive = false;
-
                 // No trivial and ignorable error condition as this may cause parallel error messages at the user
                 if (CurrentObject == null)
                 {
@@ -1051,15 +1045,14 @@ namespace Visuaalviga
 
                 // Start an edit operation (does not modify the target featureclass, just manages the editing)
                 UID EditorUID = new UIDClass();
-                ((IUID)EditorUID).Value = "esriEditor.Editor";
+                EditorUID.Value = "esriEditor.Editor";
                 // The editor extension is needed only for classes that cannot bypass an edit
                 // session.
                 Editor = (IEditor)AppRef.FindExtensionByCLSID(EditorUID);
 
-                IObjectClassInfo2 c = (IObjectClassInfo2)FC;
                 // Classes that allow it are written outside an edit session, with no undo
                 // operation.
-                if (c.CanBypassEditSession())
+                if (((IObjectClassInfo2)FC).CanBypassEditSession())
                     EditActive = false;
                 else
                 {
@@ -1276,7 +1269,7 @@ namespace Visuaalviga
                     case esriGeometryType.esriGeometryPolyline:
                         ISimpleLineSymbol spLineSym = new SimpleLineSymbolClass();
                         spLineSym.Width = 4;
-                        spLineSym.Color = FlashColourRGB as IColor;
+                        spLineSym.Color = FlashColourRGB;
                         ISymbol SLSym = spLineSym as ISymbol;
                         SLSym.ROP2 = esriRasterOpCode.esriROPNotXOrPen;
                         dis.SetSymbol(SLSym);
@@ -1288,7 +1281,7 @@ namespace Visuaalviga
 
                     case esriGeometryType.esriGeometryPolygon:
                         ISimpleFillSymbol sfsym = new SimpleFillSymbolClass();
-                        sfsym.Color = FlashColourRGB as IColor;
+                        sfsym.Color = FlashColourRGB;
                         sfsym.Outline = null;
                         ISymbol SFSym = sfsym as ISymbol;
                         SFSym.ROP2 = esriRasterOpCode.esriROPNotXOrPen;
@@ -1303,7 +1296,7 @@ namespace Visuaalviga
                         ISimpleMarkerSymbol spMarSym = new SimpleMarkerSymbolClass();
                         spMarSym.Style = esriSimpleMarkerStyle.esriSMSCircle;
                         spMarSym.Size = 12;
-                        spMarSym.Color = FlashColourRGB as IColor;
+                        spMarSym.Color = FlashColourRGB;
                         ISymbol SMSym = spMarSym as ISymbol;
                         SMSym.ROP2 = esriRasterOpCode.esriROPNotXOrPen;
                         dis.SetSymbol(SMSym);
@@ -1317,7 +1310,7 @@ namespace Visuaalviga
                         ISimpleMarkerSymbol spMarSym2 = new SimpleMarkerSymbolClass();
                         spMarSym2.Style = esriSimpleMarkerStyle.esriSMSCircle;
                         spMarSym2.Size = 12;
-                        spMarSym2.Color = FlashColourRGB as IColor;
+                        spMarSym2.Color = FlashColourRGB;
                         ISymbol SMSym2 = spMarSym2 as ISymbol;
                         SMSym2.ROP2 = esriRasterOpCode.esriROPNotXOrPen;
                         dis.SetSymbol(SMSym2);
