@@ -1,7 +1,7 @@
 namespace Visuaalviga
 {
 	/// <summary>
-	/// Kinds of attribute table columns the add-in can build.
+	/// Kinds of value that an output attribute of a marker class must hold.
 	/// </summary>
 	public enum FieldType
 	{
